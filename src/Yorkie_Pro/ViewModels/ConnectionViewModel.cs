@@ -307,14 +307,14 @@ namespace Yorkie_Pro.ViewModels
                 }
                 else
                 {
-                    ErrorMessage = "Wrong Device / Parsing Issue";
                     Disconnect();
+                    ErrorMessage = "Wrong Device / Parsing Issue";
                 }
             }
             else
             {
-                ErrorMessage = "Connection Issue. Check if COM Port is Correct.";
                 Disconnect();
+                ErrorMessage = "Connection Issue. Check if COM Port is Correct.";
             }
         }
 

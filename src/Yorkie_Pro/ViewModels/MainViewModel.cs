@@ -565,9 +565,7 @@ namespace Yorkie_Pro.ViewModels
             try
             {
                 var dialog = new Microsoft.Win32.SaveFileDialog();
-                // The "hh" format is a 12-hour clock with no AM/PM marker, so captures taken 12
-                // hours apart get the same default name.
-                dialog.FileName = "ScreenCapture-" + DateTime.Now.ToString("ddMMyyyy-hhmmss") + ".png"; // Default file name
+                dialog.FileName = "ScreenCapture-" + DateTime.Now.ToString("ddMMyyyy-HHmmss") + ".png"; // Default file name
                 dialog.DefaultExt = "png"; // Default file extension
                 dialog.Filter = "Png Files|*.png"; // Filter files by extension
 

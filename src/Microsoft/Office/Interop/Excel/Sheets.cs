@@ -9,7 +9,7 @@ namespace Microsoft.Office.Interop.Excel
     /// Index accepts a 1-based number or a sheet name; the result is untyped and must be cast to a
     /// worksheet.
     /// </summary>
-    [ComImport, Guid("000208D7-0000-0000-C000-000000000046"), TypeIdentifier]
+    [ComImport, InterfaceType(ComInterfaceType.InterfaceIsIDispatch), Guid("000208D7-0000-0000-C000-000000000046"), TypeIdentifier]
     public interface Sheets : IEnumerable
     {
         [DispId(170)]

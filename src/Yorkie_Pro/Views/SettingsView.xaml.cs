@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace Yorkie_Pro.Views
+{
+    public partial class SettingsView : UserControl
+    {
+        public SettingsView()
+        {
+            InitializeComponent();
+        }
+    }
+}
