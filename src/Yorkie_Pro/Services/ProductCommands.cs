@@ -118,9 +118,8 @@ namespace Yorkie_Pro.Services
                     // pages keeps the download alive.
                     lastDataReceivedTime = DateTime.Now;
                     _logPageIndex += 1;
-                    // Done once _logPageIndex reaches PageCount - 1. With PageCount 5, that
-                    // happens after the fourth page that parses successfully.
-                    if (_logModel.PageCount - 1 == _logPageIndex)
+                    // Done once all PageCount pages have parsed.
+                    if (_logModel.PageCount == _logPageIndex)
                     {
                         _isLogDownloaded = true;
                     }
@@ -284,10 +283,8 @@ namespace Yorkie_Pro.Services
         public bool SetLogDisable()
         {
             byte[] stopLogTransfer = new byte[] { Convert.ToByte((int)CommandsIDs.SetLogReportFlag), 0x00 };
-            // The packet is sent before the waiter is registered, so a reply that arrives first is
-            // dropped and the call times out.
-            SendPacket(stopLogTransfer);
             var response = SetWaitForEvent(Convert.ToByte((int)CommandsIDs.SetLogReportFlag));
+            SendPacket(stopLogTransfer);
             if (!WaitForResponse(response, 1000))
             {
                 return false;
@@ -356,9 +353,9 @@ namespace Yorkie_Pro.Services
 
                 byte[] setSnapIndex = new byte[] { Convert.ToByte((int)CommandsIDs.SetSnapReportIndex), reportIndex };
 
-                SendPacket(setSnapIndex);
-
                 var responseToSnapIndex = SetWaitForEvent(Convert.ToByte((int)CommandsIDs.SetSnapReportIndex));
+
+                SendPacket(setSnapIndex);
 
                 // The device echoes the index in byte 1. A mismatch means it selected a different
                 // report.
@@ -367,9 +364,9 @@ namespace Yorkie_Pro.Services
 
                 byte[] setSnapFlag = new byte[] { Convert.ToByte((int)CommandsIDs.SetSnapReportFlag), Convert.ToByte((int)CommandsIDs.True) };
 
-                SendPacket(setSnapFlag);
-
                 var setSnapFlagResponse = SetWaitForEvent(Convert.ToByte((int)CommandsIDs.SetSnapReportFlag));
+
+                SendPacket(setSnapFlag);
                 if (!WaitForResponse(setSnapFlagResponse, 1000))
                     return false;
 
@@ -449,9 +446,9 @@ namespace Yorkie_Pro.Services
                     byte reportIndex = Convert.ToByte(logIndex);
                     byte[] setLogIndex = new byte[] { Convert.ToByte((int)CommandsIDs.SetLogReportIndex), reportIndex };
 
-                    SendPacket(setLogIndex);
-
                     var responseToLogIndex = SetWaitForEvent(Convert.ToByte((int)CommandsIDs.SetLogReportIndex));
+
+                    SendPacket(setLogIndex);
                     if (!WaitForResponse(responseToLogIndex, 10000) || responseToLogIndex.Data[1] != reportIndex)
                     {
                         return false;
@@ -459,9 +456,9 @@ namespace Yorkie_Pro.Services
 
                     byte[] setLogFlag = new byte[] { Convert.ToByte((int)CommandsIDs.SetLogReportFlag), Convert.ToByte((int)CommandsIDs.True) };
 
-                    SendPacket(setLogFlag);
-
                     var setLogFlagResponse = SetWaitForEvent(Convert.ToByte((int)CommandsIDs.SetLogReportFlag));
+
+                    SendPacket(setLogFlag);
                     if (!WaitForResponse(setLogFlagResponse, 1000))
                     {
                         return false;
@@ -534,12 +531,18 @@ namespace Yorkie_Pro.Services
 
         public bool EraseDeviceLogData()
         {
-            return false;
+            byte[] clearLogs = new byte[] { Convert.ToByte((int)CommandsIDs.ClearDeviceLogs) };
+            var response = SetWaitForEvent(Convert.ToByte((int)CommandsIDs.ClearDeviceLogs));
+            SendPacket(clearLogs);
+            return WaitForResponse(response, 1000);
         }
 
         public bool EraseDeviceSnapData()
         {
-            return false;
+            byte[] clearSnaps = new byte[] { Convert.ToByte((int)CommandsIDs.ClearDeviceSnaps) };
+            var response = SetWaitForEvent(Convert.ToByte((int)CommandsIDs.ClearDeviceSnaps));
+            SendPacket(clearSnaps);
+            return WaitForResponse(response, 1000);
         }
         #endregion
     }
