@@ -10,7 +10,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 
 namespace DeviceStandIn
 {
@@ -159,11 +158,7 @@ namespace DeviceStandIn
                     if (argument == 1 && _selectedSnapshot < _snapshots.Count)
                     {
                         var snapshot = _snapshots[_selectedSnapshot];
-                        Task.Run(() =>
-                        {
-                            Thread.Sleep(ReportPause);
-                            Send(snapshot);
-                        });
+                        AfterReportPause(() => Send(snapshot));
                     }
                     break;
                 case 42:
@@ -176,9 +171,8 @@ namespace DeviceStandIn
                     if (_sendingPages && _selectedLog < _logs.Count)
                     {
                         var pages = _logs[_selectedLog];
-                        Task.Run(() =>
+                        AfterReportPause(() =>
                         {
-                            Thread.Sleep(ReportPause);
                             foreach (var page in pages.TakeWhile(page => _sendingPages))
                                 Send(page);
                         });
@@ -193,6 +187,19 @@ namespace DeviceStandIn
                     Send(new[] { id });
                     break;
             }
+        }
+
+        /// <summary>
+        /// Sends a report after the pause in which the device prepares it, on a thread of its own
+        /// so that the pause holds up neither the commands nor the program's thread pool.
+        /// </summary>
+        private static void AfterReportPause(Action send)
+        {
+            new Thread(() =>
+            {
+                Thread.Sleep(ReportPause);
+                send();
+            }) { IsBackground = true }.Start();
         }
 
         private void Send(byte[] payload)

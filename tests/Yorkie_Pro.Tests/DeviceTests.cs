@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using DeviceStandIn;
 using Yorkie_Pro.Models;
 using Yorkie_Pro.Services;
@@ -22,6 +23,16 @@ namespace Yorkie_Pro.Tests
         private static readonly byte[] WiFiPage2 = Page(15, Join(Int16(2), WiFiBlueDevice(1, -50, 1, "A1B2C3D4E5F6", "Home"), WiFiBlueDevice(2, -65, 11, "0A0B0C0D0E0F", "Cafe")));
 
         private static ProductCommands Device => ProductCommands.Instance;
+
+        /// <summary>
+        /// The serial port raises its received-data events on the thread pool, and the test host
+        /// keeps pool threads blocked; with only the default few, an event can wait close to the
+        /// program's one-second reply timeout before a thread is free.
+        /// </summary>
+        static DeviceTests()
+        {
+            ThreadPool.SetMinThreads(8, 8);
+        }
 
         private static void WithDevice(byte[][] snapshots, byte[][][] logs, Action run)
         {
