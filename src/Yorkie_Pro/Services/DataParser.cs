@@ -236,9 +236,8 @@ namespace Yorkie_Pro.Services
                 var thresholds = new int[] { cellMin, wifiMin, bluMin };
 
                 var screenDataList = new List<BaseScDataModel>();
-                // This inner loop runs to the end of the page, so the outer loop body executes
-                // once per call.
-                while (LoopIndex < Size)
+                // Reads until this entity's 49 devices are in; the next record starts after them.
+                while (LoopIndex < Size && DevicesCount < 49)
                 {
                     // 1. Find if this data block is within the same device index
                     if (Convert.ToInt32(pageData[LoopIndex]) != DevicesCount) { LoopIndex += DataIndex; continue; }
@@ -1433,12 +1432,12 @@ namespace Yorkie_Pro.Services
         /// </summary>
         private string GetLongLat(byte[] gpsLongLat)
         {
-            // Recovers a coordinate from a signed 32-bit value at machine byte order. Because ~x -
-            // 1 equals -x - 2, multiplying by -1e-7 gives (x + 2) / 10^7. For example, x =
-            // 515000000 gives 51.5000002, which rounds to "51.50000" at five places. ToString uses
-            // the current culture, so the decimal separator depends on the machine locale.
+            // Recovers a coordinate from a signed 32-bit value at machine byte order. Because ~x +
+            // 1 equals -x, multiplying by -1e-7 gives x / 10^7. For example, x = 515000049 gives
+            // 51.5000049, which rounds to "51.50000" at five places. ToString uses the current
+            // culture, so the decimal separator depends on the machine locale.
             decimal resolution = (decimal)-1 / (decimal)10000000;
-            string longOrlat = (decimal.Round((decimal)((~BitConverter.ToInt32(gpsLongLat, 0)) - 1) * resolution, 5)).ToString();
+            string longOrlat = (decimal.Round((decimal)((~BitConverter.ToInt32(gpsLongLat, 0)) + 1) * resolution, 5)).ToString();
             return longOrlat;
         }
     }
