@@ -117,10 +117,10 @@ namespace DeviceStandIn
             }
             else if (b == Dc3 && _frame != null)
             {
-                var frame = _frame;
+                var payload = _frame.Take(_frame.Count - 1).ToArray();
+                if (payload.Length > 0 && Checksum(payload) == _frame[_frame.Count - 1])
+                    Answer(payload);
                 _frame = null;
-                if (frame.Count >= 2 && frame.Take(frame.Count - 1).Aggregate((byte)0, (x, y) => (byte)(x ^ y)) == frame[frame.Count - 1])
-                    Answer(frame.Take(frame.Count - 1).ToArray());
             }
             else
             {
@@ -205,13 +205,9 @@ namespace DeviceStandIn
         private void Send(byte[] payload)
         {
             var framed = new List<byte> { Dc1, Dc2 };
-            byte checksum = 0;
             foreach (byte b in payload)
-            {
-                checksum ^= b;
                 AddEscaped(framed, b);
-            }
-            AddEscaped(framed, checksum);
+            AddEscaped(framed, Checksum(payload));
             framed.Add(Dc1);
             framed.Add(Dc3);
             var bytes = framed.ToArray();
@@ -225,6 +221,11 @@ namespace DeviceStandIn
                     sent += count;
                 }
             }
+        }
+
+        private static byte Checksum(byte[] payload)
+        {
+            return payload.Aggregate((byte)0, (x, y) => (byte)(x ^ y));
         }
 
         private static void AddEscaped(List<byte> framed, byte b)
