@@ -87,14 +87,18 @@ namespace Yorkie_Pro.Tests
         }
 
         [Fact]
-        public void GetLogReturnsTheEntriesOfEveryPage()
+        public void GetLogReturnsTheEntriesOfEveryPageAndTagsAScreenNotRead()
         {
-            WithDevice(new byte[0][], new[] { new[] { WiFiPage, WiFiPage2 } }, () =>
+            WithDevice(new byte[0][], new[] { new[] { WiFiPage, WiFiPage2 }, new[] { Page(8, new byte[48]) } }, () =>
             {
                 Assert.True(Device.GetLog(out var log, 0, 2));
                 Assert.Equal(("WiFi", 2, 1), (log.Mode, log.EntriesCount, log.LogIndex));
                 Assert.Equal(new[] { "1", "2" }, log.Entities.Select(e => e.ScreenPage));
                 Assert.Equal(new[] { 1, 2 }, log.Entities.Select(e => e.Captured));
+
+                // A Cell DF page is not read yet: the log comes back tagged after the page timeout.
+                Assert.False(Device.GetLog(out var cellDF, 1, 1));
+                Assert.Equal("Cell_DF", cellDF.Mode);
             });
         }
 

@@ -478,9 +478,9 @@ namespace Yorkie_Pro.Services
 
                     timeoutTimer.Stop();
                     StopReading();
+                    logModel = _logModel;
                     if (_logModel.Entities.Count == 0) return false;
 
-                    logModel = _logModel;
                     // The log takes its mode from its first entity.
                     logModel.Mode = logModel.Entities[0].Mode;
                     logModel.EntriesCount = logModel.Entities.Count;
