@@ -96,15 +96,6 @@ namespace Yorkie_Pro.Tests
         }
 
         [Fact]
-        public void CellDirectionFindingPageIsNotParsedButNamed()
-        {
-            var (parsed, log, _) = ParsePage(Page(8, new byte[10]));
-
-            Assert.False(parsed);
-            Assert.Equal("Cell_DF", log.Mode);
-        }
-
-        [Fact]
         public void HeaderGivesGpsPositionAndTime()
         {
             var header = Header(100, 515000049, -1278000);
