@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using DeviceStandIn;
 using Yorkie_Pro.Models;
 using Yorkie_Pro.Services;
@@ -61,6 +62,36 @@ namespace Yorkie_Pro.Tests
                 Assert.Equal(("2.4.1", "YK0042", 1, 2), (info.FimwareVersion, info.SerialNumber, info.SnapCount, info.LogCount));
                 Assert.Equal(new[] { 17, 2, 0, 0, 0 }, info.LogPagesCount);
             });
+        }
+
+        /// <summary>
+        /// Registers a log-page waiter, which dispatch matches by report index, then asks for the version.
+        /// </summary>
+        private sealed class LogPageWaiter : ProductCommands
+        {
+            public bool GetVersionWhileAPageIsAwaited(out string version)
+            {
+                SetWaitForEvent(0xFB, 1);
+                return GetVersion(out version);
+            }
+        }
+
+        [Fact]
+        public void AShortReplyPassesALogPageWaiterAndReachesItsOwn()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "yorkie-" + Guid.NewGuid().ToString("N"));
+            var device = new LogPageWaiter();
+            using (new ScannerStandIn(path, "2.4.1", "YK0042", new byte[0][], new byte[0][][]))
+            {
+                Assert.True(device.Open(path));
+                string version = null;
+                var ask = Task.Run(() => device.GetVersionWhileAPageIsAwaited(out version));
+                // Without the mutex released, the waiter's removal blocks for good.
+                Assert.True(ask.Wait(5000));
+                Assert.True(ask.Result);
+                Assert.Equal("2.4.1", version);
+                device.Close();
+            }
         }
 
         [Fact]

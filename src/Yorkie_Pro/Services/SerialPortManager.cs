@@ -382,11 +382,10 @@ namespace Yorkie_Pro.Services
                             }
                             else if (wfo.Id == ReadLogPageData)
                             {
-                                // Returning here skips ReleaseMutex. The mutex stays held by this
-                                // thread, so other threads block on it.
+                                // A frame too short to be a log page does not match this waiter.
                                 if (response.Length < 61)
                                 {
-                                    return;
+                                    continue;
                                 }
                                 byte[] index = new byte[2];
                                 // The report index is a little-endian Int16 at bytes 2-3 of the
