@@ -307,20 +307,20 @@ namespace Yorkie_Pro.ViewModels
                 }
                 else
                 {
-                    Disconnect();
                     ErrorMessage = "Wrong Device / Parsing Issue";
+                    Disconnect();
                 }
             }
             else
             {
-                Disconnect();
                 ErrorMessage = "Connection Issue. Check if COM Port is Correct.";
+                Disconnect();
             }
         }
 
         /// <summary>
-        /// Clears the shown device details and closes the port. Setting SelectedComPort to null
-        /// goes through its setter, which calls Connect when the previous value was not null.
+        /// Clears the shown device details and closes the port. The selection is cleared past its
+        /// setter, so no Connect runs for the empty port.
         /// </summary>
         private void Disconnect()
         {
@@ -328,7 +328,8 @@ namespace Yorkie_Pro.ViewModels
             DeviceFirmwareVersion = "";
             IsButtonEnabled = false;
             Status = "Disconnected";
-            SelectedComPort = null;
+            _selectedComPort = null;
+            OnPropertyChanged(nameof(SelectedComPort));
             _productCommands.Close();
         }
     }
