@@ -283,6 +283,7 @@ namespace Yorkie_Pro.ViewModels
             if (string.IsNullOrEmpty(SelectedComPort))
             {
                 ErrorMessage = "ComPort String is Empty";
+                return;
             }
             if (_productCommands.Open(SelectedComPort))
             {
