@@ -193,12 +193,10 @@ namespace Yorkie_Pro.ViewModels
             dispatcherTimer.Start();
         }
 
-        private async void dispatcherTimer_Tick(object sender, EventArgs e)
+        private void dispatcherTimer_Tick(object sender, EventArgs e)
         {
-            await Task.Run(() =>
-            {
-                CommandManager.InvalidateRequerySuggested();
-            });
+            // The tick runs on the UI thread, whose dispatcher carries out the requery.
+            CommandManager.InvalidateRequerySuggested();
         }
         /// <summary>
         /// Has side effects. It keeps IsButtonEnabled in step with the result and, when not
