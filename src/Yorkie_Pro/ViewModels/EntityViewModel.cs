@@ -248,9 +248,9 @@ namespace Yorkie_Pro.ViewModels
         private void SelectCommandHandler()
         {
             // WiFi, BT and BTLE share one child view that is given the mode. Cell, Main and FA
-            // each get their own view along with the entity's Settings. Any other mode leaves the
-            // previous child view showing.
-            string currMode = SelectedEntity.Mode;
+            // each get their own view along with the entity's Settings. Any other mode, or a
+            // cleared selection, leaves the previous child view showing.
+            string currMode = SelectedEntity?.Mode;
             switch (currMode)
             {
                 case "WiFi":
