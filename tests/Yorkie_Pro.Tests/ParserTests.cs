@@ -92,7 +92,7 @@ namespace Yorkie_Pro.Tests
             Assert.Equal((-25, "Cell", 0, -55), (devices[0].RSSI, devices[0].Type, devices[0].Frequency, devices[0].Threshold));
             Assert.Equal((-20, "WiFi_2_4", 2412), (devices[6].RSSI, devices[6].Type, devices[6].Frequency));
             Assert.Equal((-55, "WiFi_5", 5160), (devices[20].RSSI, devices[20].Type, devices[20].Frequency));
-            Assert.Equal(new[] { 2437, 2484, 5220, 5580, 5765, 5825 }, new[] { 11, 19, 26, 44, 45, 48 }.Select(i => devices[i].Frequency));
+            Assert.Equal(new[] { 2437, 2484, 5210, 5220, 5580, 5765, 5825 }, new[] { 11, 19, 24, 26, 44, 45, 48 }.Select(i => devices[i].Frequency));
         }
 
         [Fact]

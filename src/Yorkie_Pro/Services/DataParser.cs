@@ -1187,7 +1187,7 @@ namespace Yorkie_Pro.Services
             int value = 0;
             // Only used for channels 1 to 6, by position. Channel 1 gives 5160 and channel 6 gives
             // 5220.
-            int[] channels = { 5160, 5180, 5190, 5200, 5180, 5220 };
+            int[] channels = { 5160, 5180, 5190, 5200, 5210, 5220 };
             if (channel > 0 && channel < 7)
             {
                 value = channels[channel - 1];
