@@ -190,8 +190,8 @@ namespace Yorkie_Pro.Services
                             break;
                         case "FA":
                             List<FreqAnaScreenModel> FAdata = new List<FreqAnaScreenModel>();
-                            // The cast throws if any item is not a FreqAnaScreenModel. The outer
-                            // catch then stops every row that follows.
+                            // The cast throws if any item is not a FreqAnaScreenModel, which fails
+                            // the whole report.
                             item.ScreenData.ForEach(mainData => { FAdata.Add((FreqAnaScreenModel)mainData); });
                             WriteDataFA<FreqAnaScreenModel>(header, FAdata, position, entityData);
                             break;
@@ -202,6 +202,7 @@ namespace Yorkie_Pro.Services
             catch (Exception e)
             {
                 Console.WriteLine(e.ToString());
+                throw;
             }
         }
 
