@@ -65,6 +65,8 @@ namespace Yorkie_Pro.Services
             }
             finally
             {
+                ReleaseObject(_font);
+                ReleaseObject(_range);
                 ReleaseObject(_sheet);
                 ReleaseObject(_sheets);
                 ReleaseObject(_book);
