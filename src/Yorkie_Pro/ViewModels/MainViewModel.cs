@@ -752,14 +752,14 @@ namespace Yorkie_Pro.ViewModels
         {
             try
             {
-                // Logging on the device is turned off before the connection is closed. Any
-                // exception is ignored, so a failure here skips the rest of the shutdown steps.
+                // Logging on the device is turned off before the connection is closed. A failure
+                // here is ignored, and the connection is closed and the program shut down anyway.
                 _productCommands.SetLogDisable();
-                _productCommands.Close();
-                Application.Current.Shutdown();
             }
             catch (Exception)
             { }
+            _productCommands.Close();
+            Application.Current.Shutdown();
         }
     }
 }
