@@ -467,9 +467,8 @@ namespace Yorkie_Pro.Services
                 try
                 {
                     BinaryWriter writer = new BinaryWriter(_serialPort.BaseStream);
-                    // The count written is the full buffer size even when the checksum needed no
-                    // escape, so one trailing zero byte is sent after DC3.
-                    writer.Write(packetToSend, 0, packetSizeHead);
+                    // The buffer has room for a checksum escape; only the bytes up to DC3 are sent.
+                    writer.Write(packetToSend, 0, packSize + 1);
 
                     OnStatusChanged?.Invoke(this, $"packet sent ");
                 }
