@@ -65,7 +65,8 @@ namespace Yorkie_Pro.Tests
         }
 
         /// <summary>
-        /// Registers a log-page waiter, which dispatch matches by report index, then asks for the version.
+        /// Registers a log-page waiter, which dispatch matches by report index, then asks for the
+        /// version.
         /// </summary>
         private sealed class LogPageWaiter : ProductCommands
         {
