@@ -35,19 +35,20 @@ namespace Yorkie_Pro.Tests
             ThreadPool.SetMinThreads(8, 8);
         }
 
-        private static void WithDevice(byte[][] snapshots, byte[][][] logs, Action run)
+        private static void WithDevice(byte[][] snapshots, byte[][][] logs, Action run, ProductCommands device = null)
         {
+            device = device ?? Device;
             var path = Path.Combine(Path.GetTempPath(), "yorkie-" + Guid.NewGuid().ToString("N"));
             using (new ScannerStandIn(path, "2.4.1", "YK0042", snapshots, logs))
             {
                 try
                 {
-                    Assert.True(Device.Open(path));
+                    Assert.True(device.Open(path));
                     run();
                 }
                 finally
                 {
-                    Device.Close();
+                    device.Close();
                 }
             }
         }
@@ -80,19 +81,16 @@ namespace Yorkie_Pro.Tests
         [Fact]
         public void AShortReplyPassesALogPageWaiterAndReachesItsOwn()
         {
-            var path = Path.Combine(Path.GetTempPath(), "yorkie-" + Guid.NewGuid().ToString("N"));
             var device = new LogPageWaiter();
-            using (new ScannerStandIn(path, "2.4.1", "YK0042", new byte[0][], new byte[0][][]))
+            WithDevice(new byte[0][], new byte[0][][], () =>
             {
-                Assert.True(device.Open(path));
                 string version = null;
                 var ask = Task.Run(() => device.GetVersionWhileAPageIsAwaited(out version));
                 // Without the mutex released, the waiter's removal blocks for good.
                 Assert.True(ask.Wait(5000));
                 Assert.True(ask.Result);
                 Assert.Equal("2.4.1", version);
-                device.Close();
-            }
+            }, device);
         }
 
         [Fact]
