@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Ports;
 using System.Threading;
-using System.Windows;
-using System.Xml.Serialization;
 using Yorkie_Pro.Models;
 
 namespace Yorkie_Pro.Services
@@ -83,7 +81,7 @@ namespace Yorkie_Pro.Services
             _serialPort = null;
         }
         #endregion
-        #region Serial port status enum
+        #region Data received event
 
         private readonly SerialDataReceivedEventHandler _receiveData;
 
@@ -236,9 +234,9 @@ namespace Yorkie_Pro.Services
         /// </summary>
         private void ReceiveData(object sender, SerialDataReceivedEventArgs e)
         {
-            byte[] gr = new byte[packetBufferSize];
-            int nc = NewSerialRead(gr, 0, packetBufferSize);
-            for (int i = 0; i < nc; i++)
+            byte[] received = new byte[packetBufferSize];
+            int count = NewSerialRead(received, 0, packetBufferSize);
+            for (int i = 0; i < count; i++)
             {
                 // Packet handling
 
@@ -249,7 +247,7 @@ namespace Yorkie_Pro.Services
                         // DLE was previously received
                         _packetDc1Found = false;
 
-                        switch (gr[i])
+                        switch (received[i])
                         {
                             case Dc3:
                                 {	// Packet ended
@@ -289,7 +287,7 @@ namespace Yorkie_Pro.Services
                                 break;
                         }
                     }
-                    else if (gr[i] == 0x11)
+                    else if (received[i] == Dc1)
                     {
                         // Start of a possible Packet end
                         _packetDc1Found = true;
@@ -305,7 +303,7 @@ namespace Yorkie_Pro.Services
                         else
                         {
                             // Store current letter
-                            _packet[_packetCount++] = gr[i];
+                            _packet[_packetCount++] = received[i];
                         }
                     }
                 }
@@ -317,7 +315,7 @@ namespace Yorkie_Pro.Services
                         // Dle was received
                         _packetDc1Found = false;
 
-                        switch (gr[i])
+                        switch (received[i])
                         {
                             // DC1 DC1 outside a frame leaves the escape pending, so the following
                             // DC2 still starts a frame.
@@ -332,7 +330,7 @@ namespace Yorkie_Pro.Services
                                 break;
                         }
                     }
-                    else if (gr[i] == Dc1)
+                    else if (received[i] == Dc1)
                     {
                         _packetDc1Found = true;
                     }
@@ -453,7 +451,7 @@ namespace Yorkie_Pro.Services
                         packetToSend[packSize++] = Dc4;
                 }
 
-                packetToSend[packSize++] = (byte)checkSummer;
+                packetToSend[packSize++] = checkSummer;
 
                 if (checkSummer == Dc1)
                     packetToSend[packSize++] = Dc4;
