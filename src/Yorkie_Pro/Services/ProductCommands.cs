@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO.Ports;
 using System.Threading;
 using System.Timers;
 using Yorkie_Pro.Models;
@@ -16,7 +15,7 @@ namespace Yorkie_Pro.Services
         #region Properties
 
         private readonly object _locker = new object();
-        private readonly object _locker2 = new object();
+        private readonly object _logPageLocker = new object();
         /// <summary>
         /// Packets must be longer than 61 bytes to count as log page data; this matches the 61-byte
         /// check in DispatchPacket.
@@ -83,7 +82,7 @@ namespace Yorkie_Pro.Services
 
             try
             {
-                lock (_locker2)
+                lock (_logPageLocker)
                 {
                     if (e.Data == null || e.Data.Length <= _minEntityDataLength) return;
 
@@ -192,10 +191,6 @@ namespace Yorkie_Pro.Services
             {
                 return false;
             }
-
-            byte[] serial = new byte[6];
-
-            Buffer.BlockCopy(dataObject.Data, 1, serial, 0, 6);
 
             var ascii = new System.Text.ASCIIEncoding();
 
@@ -333,7 +328,7 @@ namespace Yorkie_Pro.Services
 
                 return true;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return false;
             }
@@ -376,11 +371,7 @@ namespace Yorkie_Pro.Services
                 if (!WaitForResponse(getSnapResponse, 1000))
                     return false;
 
-                byte[] dataDataObject = new byte[getSnapResponse.Data.Length];
-                getSnapResponse.Data.CopyTo(dataDataObject, 0);
-
-                bool parsingResult = _dataParser.ParseEntity(out snapModel, dataDataObject, snapIndex);
-                return parsingResult;
+                return _dataParser.ParseEntity(out snapModel, getSnapResponse.Data, snapIndex);
             }
             catch
             {
@@ -399,8 +390,7 @@ namespace Yorkie_Pro.Services
                 // be shorter than snapCount and still return true.
                 for (int i = snapCount - 1; i >= 0; i--)
                 {
-                    EntityBaseModel snapModel = new EntityBaseModel();
-                    if (GetSnap(out snapModel, i))
+                    if (GetSnap(out EntityBaseModel snapModel, i))
                     {
                         Snaps.Add(snapModel);
                     }
@@ -410,7 +400,7 @@ namespace Yorkie_Pro.Services
                 else
                     return false;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return false;
             }
@@ -488,7 +478,7 @@ namespace Yorkie_Pro.Services
                     return true;
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 _isLogDownloaded = true;
                 StopReading();
@@ -507,10 +497,9 @@ namespace Yorkie_Pro.Services
                 }
                 for (int i = logCount - 1; i >= 0; i--)
                 {
-                    LogModel log = new LogModel();
                     // logPages must have at least logCount entries; GetLogPageCount supplies only
                     // 5.
-                    if (GetLog(out log, i, logPages[i]))
+                    if (GetLog(out LogModel log, i, logPages[i]))
                     {
                         Logs.Add(log);
                     }
@@ -523,7 +512,7 @@ namespace Yorkie_Pro.Services
                 else
                     return false;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return false;
             }
