@@ -181,7 +181,7 @@ namespace Yorkie_Pro.Services
                 // caught only by the caller's catch.
                 int CapturedDevices = BitConverter.ToInt16(entityCount, 0);
                 int WifiBluDataSize = 38 * CapturedDevices;
-                entity.Captured = Convert.ToInt32(CapturedDevices);
+                entity.Captured = CapturedDevices;
                 entity.Mode = Mode;
                 entity.ScreenPage = screenPage;
                 byte[] devicesData = new byte[WifiBluDataSize];
@@ -343,7 +343,7 @@ namespace Yorkie_Pro.Services
             Buffer.BlockCopy(pageData, 2, attenuationData, 0, 2);
             int[] attMinMax = GetAttenuationAndMinMax(attenuationData);
             // A flag of 0 selects a 5-second watermark timer; any other value selects 30.
-            int testwatermarkTimers = Convert.ToInt32(pageData[4]) == 0 ? 5 : 30;
+            int watermarkTimer = Convert.ToInt32(pageData[4]) == 0 ? 5 : 30;
             var th = BitConverter.ToInt16(initThreshold, 0);
             // For example, threshold 128 with attenuation code 0 (range -50..0) gives 128/255 * 50
             // - 50 = -24.9, which rounds to -25.
@@ -353,9 +353,9 @@ namespace Yorkie_Pro.Services
             {
                 header.EtityIndex = screenEntityIndex;
                 EntityBaseModel entity = new EntityBaseModel(header);
-                int deviceCount = DataSize * DevicesCount;
+                int recordSize = DataSize * DevicesCount;
 
-                entity.Settings = new object[] { initialThreshold, attMinMax, testwatermarkTimers };
+                entity.Settings = new object[] { initialThreshold, attMinMax, watermarkTimer };
                 entity.Mode = Mode;
                 
 
@@ -363,18 +363,18 @@ namespace Yorkie_Pro.Services
 
                 int[] minMax = { attMinMax[1], attMinMax[2] };
 
-                byte[] entityDevicesData = new byte[deviceCount];
+                byte[] entityDevicesData = new byte[recordSize];
                 // A trailing fragment shorter than 9 bytes makes BlockCopy throw.
-                Buffer.BlockCopy(pageData, LoopIndex, entityDevicesData, 0, deviceCount);
+                Buffer.BlockCopy(pageData, LoopIndex, entityDevicesData, 0, recordSize);
 
-                LoopCellScreenData(out List<BaseScDataModel> cellData, entityDevicesData, out int Captured, initialThreshold, testwatermarkTimers, DevicesCount, minMax, DataSize);
+                LoopCellScreenData(out List<BaseScDataModel> cellData, entityDevicesData, out int Captured, initialThreshold, watermarkTimer, DevicesCount, minMax, DataSize);
 
                 entity.Captured = Captured;
                 entity.ScreenData = cellData;
 
                 logModel.Entities.Add(entity);
                 // Move the loop index
-                LoopIndex = LoopIndex + deviceCount;
+                LoopIndex = LoopIndex + recordSize;
                 // Consecutive cell records are assumed to be 200 ms apart.
                 header.IncrementMillSeconds(200);
                 screenEntityIndex = screenEntityIndex + 1;
@@ -468,7 +468,7 @@ namespace Yorkie_Pro.Services
         public bool ParseEntityFreqScreenData(out EntityBaseModel entity, byte[] data, string Mode, string screenPage)
         {
             entity = null;
-            int attenuationEnd = 3;
+            int deviceCount = 3;
             try
             {
                 // Headder Information
@@ -482,7 +482,7 @@ namespace Yorkie_Pro.Services
                 int channel = Convert.ToInt32(data[20]);
                 // The channel byte is treated as a 2.4 GHz channel. A value outside 1 to 14 gives
                 // frequency 0.
-                int frequency = GetFrequencyOfWifi_2_4_Band(channel); ;
+                int frequency = GetFrequencyOfWifi_2_4_Band(channel);
                 int domainScanTime = GetMilliSecMeasurementFreqScreen(data[21]);
                 int[] attenuationAndMinMax1 = GetAttenuationAndMinMaxFreqScreen(data[22]);
                 int[] attenuationAndMinMax2 = GetAttenuationAndMinMaxFreqScreen(data[23]);
@@ -496,7 +496,7 @@ namespace Yorkie_Pro.Services
                 byte[] deviceData = new byte[data.Length - 24];
                 Buffer.BlockCopy(data, 24, deviceData, 0, data.Length - 24);
 
-                if (!LoopFreqScreenData(out List<BaseScDataModel> loopData, deviceData, out int captured, attenuationEnd, settings, 200)) { return false; }
+                if (!LoopFreqScreenData(out List<BaseScDataModel> loopData, deviceData, out int captured, deviceCount, settings, 200)) { return false; }
 
                 entity.ScreenData = loopData;
                 entity.Captured = captured;
@@ -568,7 +568,7 @@ namespace Yorkie_Pro.Services
         }
 
         private bool ParseFreqPageScreenData(out FreqAnaScreenModel devData, int index, byte[] hexDevData, int dataSize,
-                                             int[] attenuationAndMinMax, string type, int channel, int frequency, int domaninScanTime)
+                                             int[] attenuationAndMinMax, string type, int channel, int frequency, int domainScanTime)
         {
             // If the Parser fails set to null - safety
             devData = null;
@@ -582,7 +582,7 @@ namespace Yorkie_Pro.Services
                 devData.Type = type;
                 devData.Channel = channel;
                 devData.Frequency = frequency;
-                devData.DomainScanTime = domaninScanTime;
+                devData.DomainScanTime = domainScanTime;
                 devData.AttenuationMinMax = attenuationAndMinMax;
 
                 // Converted
@@ -728,7 +728,7 @@ namespace Yorkie_Pro.Services
         /// Six bytes per device: index, pixel value and frequency, each a 2-byte integer at machine
         /// byte order. Only the pixel value is rescaled.
         /// </summary>
-        private bool ParseMainScreenData(out MainScreenModel devData, byte[] hexDevData, int minRSSIRage, int maxRSSIRage, int minPixRage, int maxPixRagex)
+        private bool ParseMainScreenData(out MainScreenModel devData, byte[] hexDevData, int minRSSIRange, int maxRSSIRange, int minPixRange, int maxPixRange)
         {
             // If the Parser fails set to null - safety
             devData = null;
@@ -747,7 +747,7 @@ namespace Yorkie_Pro.Services
                 // RSSI
                 byte[] rssiData = new byte[2];
                 Buffer.BlockCopy(hexDevData, 2, rssiData, 0, 2);
-                var converted = CalculateScaling(BitConverter.ToInt16(rssiData, 0), minPixRage, maxPixRagex, minRSSIRage, maxRSSIRage);
+                var converted = CalculateScaling(BitConverter.ToInt16(rssiData, 0), minPixRange, maxPixRange, minRSSIRange, maxRSSIRange);
                 devData.RSSI = converted;
 
 
@@ -771,7 +771,7 @@ namespace Yorkie_Pro.Services
         public bool ParseEntityCellData(out EntityBaseModel entity, byte[] data, string Mode, string screenPage)
         {
             entity = null;
-            int testWatermarkPosStart = 3;
+            int deviceCount = 3;
             try
             {
                 // Headder Information
@@ -787,11 +787,11 @@ namespace Yorkie_Pro.Services
                 byte[] attenuationData = new byte[2];
                 Buffer.BlockCopy(data, 58, attenuationData, 0, 2);
                 int[] attMinMax = GetAttenuationAndMinMax(attenuationData);
-                int testwatermarkTimers = Convert.ToInt32(data[60]) == 0 ? 5 : 30;
+                int watermarkTimer = Convert.ToInt32(data[60]) == 0 ? 5 : 30;
                 var th = BitConverter.ToInt16(thresholdData, 0);
                 var initialThreshold = CalculateScaling(th, _screenCellMinPixRange, _screenCellMaxPixRange, attMinMax[1], attMinMax[2]);
 
-                entity.Settings = new object[] { initialThreshold, attMinMax, testwatermarkTimers };
+                entity.Settings = new object[] { initialThreshold, attMinMax, watermarkTimer };
                 entity.ScreenPage = screenPage;
                 entity.Mode = Mode;
 
@@ -799,7 +799,7 @@ namespace Yorkie_Pro.Services
                 Buffer.BlockCopy(data, 20, deviceData, 0, data.Length - 20);
 
                 int[] cellMinMax = { attMinMax[1], attMinMax[2] };
-                if (!LoopCellScreenData(out List<BaseScDataModel> cellData, deviceData, out int captured, initialThreshold, testwatermarkTimers, testWatermarkPosStart, cellMinMax)) { return false; }
+                if (!LoopCellScreenData(out List<BaseScDataModel> cellData, deviceData, out int captured, initialThreshold, watermarkTimer, deviceCount, cellMinMax)) { return false; }
 
                 entity.ScreenData = cellData;
                 entity.Captured = captured;
@@ -968,7 +968,7 @@ namespace Yorkie_Pro.Services
                 byte[] deviceDataArray = new byte[data.Length - 22];
                 Buffer.BlockCopy(data, 22, deviceDataArray, 0, data.Length - 22);
 
-                if (!LoopWiFiBTDevicesData(out List<BaseScDataModel> wifiData, deviceDataArray, Convert.ToInt32(entity.Captured), Mode)) { return false; }
+                if (!LoopWiFiBTDevicesData(out List<BaseScDataModel> wifiData, deviceDataArray, entity.Captured, Mode)) { return false; }
 
                 entity.ScreenData = wifiData;
                 return true;
@@ -1025,9 +1025,9 @@ namespace Yorkie_Pro.Services
                 devData = new WiFiBluScreenModel();
                 // --- Data Slices from Device datablock for Data ---
                 // Device Index
-                byte[] freqData = new byte[2];
-                Buffer.BlockCopy(hexDevData, 0, freqData, 0, 2);
-                devData.Index = BitConverter.ToInt16(freqData, 0);
+                byte[] indexData = new byte[2];
+                Buffer.BlockCopy(hexDevData, 0, indexData, 0, 2);
+                devData.Index = BitConverter.ToInt16(indexData, 0);
                 devData.ID = devData.Index;
 
                 // RSSI
@@ -1066,9 +1066,9 @@ namespace Yorkie_Pro.Services
             try
             {
                 // Device Index
-                byte[] freqData = new byte[2];
-                Buffer.BlockCopy(hexDevData, 0, freqData, 0, 2);
-                devData.Index = BitConverter.ToInt16(freqData, 0);
+                byte[] indexData = new byte[2];
+                Buffer.BlockCopy(hexDevData, 0, indexData, 0, 2);
+                devData.Index = BitConverter.ToInt16(indexData, 0);
                 devData.ID = devData.Index;
 
                 // RSSI
@@ -1228,17 +1228,17 @@ namespace Yorkie_Pro.Services
         /// </summary>
         private int GetMilliSecMeasurementFreqScreen(byte data)
         {
-            int atADT;
+            int milliseconds;
 
             switch (data)
             {
-                case 2: atADT = 100; break;
-                case 3: atADT = 1000; break;
-                case 4: atADT = 10000; break;
-                default: atADT = 0; break;
+                case 2: milliseconds = 100; break;
+                case 3: milliseconds = 1000; break;
+                case 4: milliseconds = 10000; break;
+                default: milliseconds = 0; break;
             }
 
-            return atADT;
+            return milliseconds;
         }
 
         private int[] GetAttenuationAndMinMaxFreqScreen(byte data)
@@ -1327,10 +1327,10 @@ namespace Yorkie_Pro.Services
             // only caught by the calling parser.
             ASCIIEncoding ascii = new ASCIIEncoding();
             string clean = ascii.GetString(data, 0, data.Length);
-            string an = ascii.GetString(emptyHex, 0, data.Length);
+            string empty = ascii.GetString(emptyHex, 0, data.Length);
             // An ID matching the zeroed buffer becomes "Hidden". Otherwise embedded NULs are
             // stripped, so a short ID padded with zeros keeps only its characters.
-            if (string.Equals(clean, an))
+            if (string.Equals(clean, empty))
                 return "Hidden";
             else
                 return clean.Replace("\0", "");
@@ -1346,7 +1346,7 @@ namespace Yorkie_Pro.Services
             byte[] yearData = new byte[2];
             Buffer.BlockCopy(gpsDT, 0, yearData, 0, 2);
             int year = BitConverter.ToInt16(yearData, 0);
-            int mounth = Convert.ToInt32(gpsDT[2]);
+            int month = Convert.ToInt32(gpsDT[2]);
             int day = Convert.ToInt32(gpsDT[3]);
 
             int hour = Convert.ToInt32(gpsDT[4]);
@@ -1355,7 +1355,7 @@ namespace Yorkie_Pro.Services
 
             // Out-of-range fields make the DateTime constructor throw ArgumentOutOfRangeException.
             // The header readers catch that and return false.
-            return new DateTime(year, mounth, day, hour, minute, sec);
+            return new DateTime(year, month, day, hour, minute, sec);
         }
 
         /// <summary>
@@ -1386,39 +1386,6 @@ namespace Yorkie_Pro.Services
             else if (freq > 1895 && freq < 1900)
             {
                 return 2;
-            }
-            else if (freq > 1710 && freq < 1785)
-            {
-                return 3;
-            }
-
-            else if (freq > 1710 && freq < 1785)
-            {
-                return 3;
-            }
-            else if (freq > 1710 && freq < 1785)
-            {
-                return 3;
-            }
-            else if (freq > 1710 && freq < 1785)
-            {
-                return 3;
-            }
-            else if (freq > 1710 && freq < 1785)
-            {
-                return 3;
-            }
-            else if (freq > 1710 && freq < 1785)
-            {
-                return 3;
-            }
-            else if (freq > 1710 && freq < 1785)
-            {
-                return 3;
-            }
-            else if (freq > 1710 && freq < 1785)
-            {
-                return 3;
             }
             else if (freq > 1710 && freq < 1785)
             {
