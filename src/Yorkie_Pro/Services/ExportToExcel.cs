@@ -26,9 +26,9 @@ namespace Yorkie_Pro.Services
         private object _optionalValue = Missing.Value;
 
         #region constructors
-        public ExportToExcel(List<EntityBaseModel> enityList)
+        public ExportToExcel(List<EntityBaseModel> entityList)
         {
-            dataToPrint = enityList;
+            dataToPrint = entityList;
         }
 
         #endregion
@@ -59,7 +59,7 @@ namespace Yorkie_Pro.Services
                 }
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 MessageBox.Show("Error while generating Excel report");
             }
@@ -194,7 +194,7 @@ namespace Yorkie_Pro.Services
                             List<FreqAnaScreenModel> FAdata = new List<FreqAnaScreenModel>();
                             // The cast throws if any item is not a FreqAnaScreenModel, which fails
                             // the whole report.
-                            item.ScreenData.ForEach(mainData => { FAdata.Add((FreqAnaScreenModel)mainData); });
+                            item.ScreenData.ForEach(faData => { FAdata.Add((FreqAnaScreenModel)faData); });
                             WriteDataFA<FreqAnaScreenModel>(header, FAdata, position, entityData);
                             break;
                     }
@@ -325,7 +325,7 @@ namespace Yorkie_Pro.Services
             catch (Exception ex)
             {
                 obj = null;
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
             finally
             {

@@ -8,7 +8,6 @@ using Yorkie_Pro.Models;
 using System.Linq;
 using System.Windows.Input;
 using System.Windows.Threading;
-using System.Threading.Tasks;
 
 namespace Yorkie_Pro.ViewModels
 {
@@ -24,7 +23,7 @@ namespace Yorkie_Pro.ViewModels
         private string _deviceFirmwareVersion;
         private string _status;
         private string _errorMessage;
-        private bool _isbtnViewEnabled;
+        private bool _isButtonEnabled;
         private bool _isConnected;
         private ObservableCollection<string> _listOfAvailablePorts;
         private bool _isViewVisable = true;
@@ -110,11 +109,11 @@ namespace Yorkie_Pro.ViewModels
         {
             get
             {
-                return _isbtnViewEnabled;
+                return _isButtonEnabled;
             }
             set
             {
-                _isbtnViewEnabled = value;
+                _isButtonEnabled = value;
                 OnPropertyChanged(nameof(IsButtonEnabled));
             }
         }
@@ -288,8 +287,7 @@ namespace Yorkie_Pro.ViewModels
                 ComPort = SelectedComPort;
                 // Fields are copied one by one into the shared Device instead of replacing it, so
                 // holders of DeviceModel.Instance see the new values.
-                var device = new DeviceModel();
-                if (_productCommands.GetDeviceInfo(out device))
+                if (_productCommands.GetDeviceInfo(out DeviceModel device))
                 {
                     DeviceFirmwareVersion = device.FimwareVersion;
                     SerialNumber = device.SerialNumber;

@@ -207,9 +207,9 @@ namespace Yorkie_Pro.ViewModels
             _freqScreenData = new List<FreqAnaScreenModel>();
             // Every item must be a FreqAnaScreenModel; any other type makes the cast throw
             // InvalidCastException.
-            freqScreenData.ForEach(cellData =>
+            freqScreenData.ForEach(freqData =>
             {
-                _freqScreenData.Add((FreqAnaScreenModel)cellData);
+                _freqScreenData.Add((FreqAnaScreenModel)freqData);
             });
             _settings = settings;
             // Settings layout read here: [0] channel, [1] centre frequency, [2] time span in

@@ -356,12 +356,10 @@ namespace Yorkie_Pro.ViewModels
                     for (int entityIndex = _device.SnapCount - 1; entityIndex >= 0; entityIndex--)
                     {
                         ProgressBarSnapPercent = (100 * i) / (_device.SnapCount);
-                        var newEntity = new EntityBaseModel();
-
                         // Loading the new snapshot
                         UpdatingProgressBar();
 
-                        if (_productCommands.GetSnap(out newEntity, entityIndex))
+                        if (_productCommands.GetSnap(out var newEntity, entityIndex))
                         {
                             // Add the current entity to the entities list
                             _entities.Add(newEntity);
