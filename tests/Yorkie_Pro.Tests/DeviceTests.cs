@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -139,7 +140,10 @@ namespace Yorkie_Pro.Tests
             {
                 Assert.True(Device.GetSnaps(out var snaps, 2));
                 Assert.Equal(new[] { "BT", "WiFi" }, snaps.Select(s => s.Mode));
+                // A one-page log ends once its page is in, well before the 15 s page timeout.
+                var watch = Stopwatch.StartNew();
                 Assert.True(Device.GetLogs(out var logs, 1, new[] { 1, 0, 0, 0, 0 }));
+                Assert.InRange(watch.Elapsed.TotalSeconds, 0, 12);
                 Assert.Equal(1, logs.Single().EntriesCount);
 
                 Assert.True(Device.SetLogDisable());
