@@ -65,7 +65,7 @@ namespace Yorkie_Pro.Services
         }
 
         /// <summary>
-        /// Backup
+        /// Parses one log page and adds its records to logModel as entities.
         /// </summary>
         public bool ParsePage(ref LogModel logModel, ref byte[] pageData, ref int entryIndex)
         {
@@ -210,15 +210,15 @@ namespace Yorkie_Pro.Services
             int LoopIndex = 4;
             var Size = pageData.Length;
             var screenEntityIndex = entityIndex;
-            int DataIndex = 2;
+            int DataSize = 2;
 
             // Thresholds use the same pixel-to-RSSI maps as the readings, so comparisons stay in
             // dBm. For example, Wi-Fi pixel 37 on 0..74 gives -90 + 0.5 * 70 = -55.
-            var cellMin = CalculateScaling(Convert.ToInt32(pageData[0]), _mainScreenCellMinPixRange, _mainScreenCellMaxPixRange,
+            var cellMin = CalculateScaling(pageData[0], _mainScreenCellMinPixRange, _mainScreenCellMaxPixRange,
                                             _mainScreenCellMinRSSIRange, _mainScreenCellMaxRSSIRange);
-            var wifiMin = CalculateScaling(Convert.ToInt32(pageData[1]), _mainScreenWifiMinPixRange, _mainScreenWifiMaxPixRange,
+            var wifiMin = CalculateScaling(pageData[1], _mainScreenWifiMinPixRange, _mainScreenWifiMaxPixRange,
                                             _mainScreenWifiMinRSSIRange, _mainScreenWifiMaxRSSIRange);
-            var bluMin = CalculateScaling(Convert.ToInt32(pageData[2]), _mainScreenWifiMinPixRange, _mainScreenWifiMaxPixRange,
+            var bluMin = CalculateScaling(pageData[2], _mainScreenWifiMinPixRange, _mainScreenWifiMaxPixRange,
                                             _mainScreenWifiMinRSSIRange, _mainScreenWifiMaxRSSIRange);
 
             while (LoopIndex < Size)
@@ -240,22 +240,22 @@ namespace Yorkie_Pro.Services
                 while (LoopIndex < Size && DevicesCount < 49)
                 {
                     // 1. Find if this data block is within the same device index
-                    if (Convert.ToInt32(pageData[LoopIndex]) != DevicesCount) { LoopIndex += DataIndex; continue; }
+                    if (pageData[LoopIndex] != DevicesCount) { LoopIndex += DataSize; continue; }
 
                     byte[] pageDevData = new byte[2];
                     Buffer.BlockCopy(pageData, LoopIndex, pageDevData, 0, 2);
 
                     // 2. Parse and store the Device as a Model
-                    if (!ParseMainScreenPageData(out MainScreenModel model, pageDevData, ref capturedCount, thresholds)) { LoopIndex += DataIndex; continue; }
+                    if (!ParseMainScreenPageData(out MainScreenModel model, pageDevData, ref capturedCount, thresholds)) { LoopIndex += DataSize; continue; }
                     screenDataList.Add(model);
 
                     DevicesCount++;
 
                     // 3. Move the loop index
-                    LoopIndex += DataIndex;
+                    LoopIndex += DataSize;
                 }
 
-                // 4. Pacth up the data
+                // 4. Patch up the data
                 if(screenDataList.Count == 49)
                 {
                     entity.Captured = capturedCount;
@@ -281,11 +281,11 @@ namespace Yorkie_Pro.Services
             try
             {
                 devData = new MainScreenModel();
-                devData.Index = Convert.ToInt32(hexDevData[0]);
+                devData.Index = hexDevData[0];
 
                 if(devData.Index <= 5)
                 {
-                    devData.RSSI = CalculateScaling(Convert.ToInt32(hexDevData[1]), _mainScreenCellMinPixRange, _mainScreenCellMaxPixRange,
+                    devData.RSSI = CalculateScaling(hexDevData[1], _mainScreenCellMinPixRange, _mainScreenCellMaxPixRange,
                                                     _mainScreenCellMinRSSIRange, _mainScreenCellMaxRSSIRange);
                     devData.Type = ModeCategoryModule.Cell.ToString();
                     devData.Threshold = thresholds[0];
@@ -296,7 +296,7 @@ namespace Yorkie_Pro.Services
                 }
                 else
                 {
-                    devData.RSSI = CalculateScaling(Convert.ToInt32(hexDevData[1]),
+                    devData.RSSI = CalculateScaling(hexDevData[1],
                                                             _mainScreenWifiMinPixRange, _mainScreenWifiMaxPixRange,
                                                             _mainScreenWifiMinRSSIRange, _mainScreenWifiMaxRSSIRange);
                     if (devData.Index > 5 && devData.Index <= 19)
@@ -343,11 +343,11 @@ namespace Yorkie_Pro.Services
             Buffer.BlockCopy(pageData, 2, attenuationData, 0, 2);
             int[] attMinMax = GetAttenuationAndMinMax(attenuationData);
             // A flag of 0 selects a 5-second watermark timer; any other value selects 30.
-            int watermarkTimer = Convert.ToInt32(pageData[4]) == 0 ? 5 : 30;
-            var th = BitConverter.ToInt16(initThreshold, 0);
+            int watermarkTimer = pageData[4] == 0 ? 5 : 30;
+            var thresholdPixel = BitConverter.ToInt16(initThreshold, 0);
             // For example, threshold 128 with attenuation code 0 (range -50..0) gives 128/255 * 50
             // - 50 = -24.9, which rounds to -25.
-            var initialThreshold = CalculateScaling(th, 0, 255, attMinMax[1], attMinMax[2]);
+            var initialThreshold = CalculateScaling(thresholdPixel, _screenCellMinPixRange, _screenCellMaxPixRange, attMinMax[1], attMinMax[2]);
 
             while (LoopIndex < Size)
             {
@@ -479,7 +479,7 @@ namespace Yorkie_Pro.Services
 
                 // Additional Settings
                 entity = new EntityBaseModel(header);
-                int channel = Convert.ToInt32(data[20]);
+                int channel = data[20];
                 // The channel byte is treated as a 2.4 GHz channel. A value outside 1 to 14 gives
                 // frequency 0.
                 int frequency = GetFrequencyOfWifi_2_4_Band(channel);
@@ -538,9 +538,6 @@ namespace Yorkie_Pro.Services
                             dataTypeName = ModeCategoryModule.FA_RSSI_Spectrum.ToString();
                             attenuationAndMinMax = (int[])settings[3];
                             break;
-                        case 20:
-                            attenuationAndMinMax = (int[])settings[3];
-                            break;
                         case 2:
                             dataTypeName = ModeCategoryModule.FA_RSSI_Time.ToString();
                             attenuationAndMinMax = (int[])settings[4];
@@ -589,11 +586,9 @@ namespace Yorkie_Pro.Services
                 devData.RSSI = new List<int>();
                 for (int i = 0; i < dataSize; i++)
                 {
-                    int rssi = Convert.ToInt32(hexDevData[i]);
                     // Pixel 0 maps to the range's low end and 255 to its high end. With code 1
                     // (-90..-10), pixel 255 gives -10.
-                    var converted = CalculateScaling(rssi, 0, 255, attenuationAndMinMax[1], attenuationAndMinMax[2]);
-                    devData.RSSI.Add(converted);
+                    devData.RSSI.Add(CalculateScaling(hexDevData[i], 0, 255, attenuationAndMinMax[1], attenuationAndMinMax[2]));
                 }
 
                 return true;
@@ -747,8 +742,7 @@ namespace Yorkie_Pro.Services
                 // RSSI
                 byte[] rssiData = new byte[2];
                 Buffer.BlockCopy(hexDevData, 2, rssiData, 0, 2);
-                var converted = CalculateScaling(BitConverter.ToInt16(rssiData, 0), minPixRange, maxPixRange, minRSSIRange, maxRSSIRange);
-                devData.RSSI = converted;
+                devData.RSSI = CalculateScaling(BitConverter.ToInt16(rssiData, 0), minPixRange, maxPixRange, minRSSIRange, maxRSSIRange);
 
 
 
@@ -787,9 +781,9 @@ namespace Yorkie_Pro.Services
                 byte[] attenuationData = new byte[2];
                 Buffer.BlockCopy(data, 58, attenuationData, 0, 2);
                 int[] attMinMax = GetAttenuationAndMinMax(attenuationData);
-                int watermarkTimer = Convert.ToInt32(data[60]) == 0 ? 5 : 30;
-                var th = BitConverter.ToInt16(thresholdData, 0);
-                var initialThreshold = CalculateScaling(th, _screenCellMinPixRange, _screenCellMaxPixRange, attMinMax[1], attMinMax[2]);
+                int watermarkTimer = data[60] == 0 ? 5 : 30;
+                var thresholdPixel = BitConverter.ToInt16(thresholdData, 0);
+                var initialThreshold = CalculateScaling(thresholdPixel, _screenCellMinPixRange, _screenCellMaxPixRange, attMinMax[1], attMinMax[2]);
 
                 entity.Settings = new object[] { initialThreshold, attMinMax, watermarkTimer };
                 entity.ScreenPage = screenPage;
@@ -878,15 +872,13 @@ namespace Yorkie_Pro.Services
                 devData.Index = index;
 
                 // RSSI
-                int rssi = Convert.ToInt32(hexDevData[0]);
-                devData.RSSI = CalculateScaling(rssi, 0, 255, minMax[0], minMax[1]);
+                devData.RSSI = CalculateScaling(hexDevData[0], _screenCellMinPixRange, _screenCellMaxPixRange, minMax[0], minMax[1]);
 
                 // Watermark Level
-                int wl = Convert.ToInt32(hexDevData[1]);
-                devData.Watermark = CalculateScaling(wl, 0, 255, minMax[0], minMax[1]);
+                devData.Watermark = CalculateScaling(hexDevData[1], _screenCellMinPixRange, _screenCellMaxPixRange, minMax[0], minMax[1]);
 
                 // Band Number
-                devData.BandNumber = Convert.ToInt32(hexDevData[2]);
+                devData.BandNumber = hexDevData[2];
 
                 return true;
             }
@@ -921,10 +913,9 @@ namespace Yorkie_Pro.Services
                 devData.BandNumber = BitConverter.ToInt16(bandNumberData, 0);
 
                 // Watermark Level
-                byte[] wlData = new byte[2];
-                Buffer.BlockCopy(hexDevData, 6, wlData, 0, 2);
-                int wl = BitConverter.ToInt16(wlData, 0);
-                devData.Watermark = CalculateScaling(wl, 0, 255, minMax[0], minMax[1]);
+                byte[] watermarkData = new byte[2];
+                Buffer.BlockCopy(hexDevData, 6, watermarkData, 0, 2);
+                devData.Watermark = CalculateScaling(BitConverter.ToInt16(watermarkData, 0), _screenCellMinPixRange, _screenCellMaxPixRange, minMax[0], minMax[1]);
 
                 // RSSI
                 byte[] rssiData = new byte[2];
@@ -1103,11 +1094,11 @@ namespace Yorkie_Pro.Services
             try
             {
                 // GET REPORT SIZE
-                byte[] bitesData = new byte[2];
-                Buffer.BlockCopy(hexHeaderData, 0, bitesData, 0, 2);
+                byte[] sizeData = new byte[2];
+                Buffer.BlockCopy(hexHeaderData, 0, sizeData, 0, 2);
                 // ReportBites is the record's total byte length. ParsePage uses it to size the
                 // payload that starts at byte 22.
-                header.ReportBites = BitConverter.ToInt16(bitesData, 0);
+                header.ReportBites = BitConverter.ToInt16(sizeData, 0);
 
                 // GET GPS POSITION
                 byte[] gpsPos = new byte[4];
@@ -1143,9 +1134,9 @@ namespace Yorkie_Pro.Services
             try
             {
                 // GET REPORT SIZE
-                byte[] bitesData = new byte[2];
-                Buffer.BlockCopy(hexHeaderData, 0, bitesData, 0, 2);
-                logModel.ReportBites.Add(BitConverter.ToInt16(bitesData, 0));
+                byte[] sizeData = new byte[2];
+                Buffer.BlockCopy(hexHeaderData, 0, sizeData, 0, 2);
+                logModel.ReportBites.Add(BitConverter.ToInt16(sizeData, 0));
 
                 // GET GPS POSITION
                 byte[] gpsPos = new byte[4];
@@ -1346,12 +1337,12 @@ namespace Yorkie_Pro.Services
             byte[] yearData = new byte[2];
             Buffer.BlockCopy(gpsDT, 0, yearData, 0, 2);
             int year = BitConverter.ToInt16(yearData, 0);
-            int month = Convert.ToInt32(gpsDT[2]);
-            int day = Convert.ToInt32(gpsDT[3]);
+            int month = gpsDT[2];
+            int day = gpsDT[3];
 
-            int hour = Convert.ToInt32(gpsDT[4]);
-            int minute = Convert.ToInt32(gpsDT[5]);
-            int sec = Convert.ToInt32(gpsDT[6]);
+            int hour = gpsDT[4];
+            int minute = gpsDT[5];
+            int sec = gpsDT[6];
 
             // Out-of-range fields make the DateTime constructor throw ArgumentOutOfRangeException.
             // The header readers catch that and return false.
@@ -1403,9 +1394,8 @@ namespace Yorkie_Pro.Services
             // 1 equals -x, multiplying by -1e-7 gives x / 10^7. For example, x = 515000049 gives
             // 51.5000049, which rounds to "51.50000" at five places. ToString uses the current
             // culture, so the decimal separator depends on the machine locale.
-            decimal resolution = (decimal)-1 / (decimal)10000000;
-            string longOrlat = (decimal.Round((decimal)((~BitConverter.ToInt32(gpsLongLat, 0)) + 1) * resolution, 5)).ToString();
-            return longOrlat;
+            decimal resolution = -1m / 10000000m;
+            return decimal.Round((~BitConverter.ToInt32(gpsLongLat, 0) + 1) * resolution, 5).ToString();
         }
     }
 }
