@@ -9,7 +9,7 @@ namespace Yorkie_Pro.Services
 {
     public abstract class SerialPortManager
     {
-        #region declerations
+        #region Declarations
         /// <summary>
         /// 115200 baud, 8 data bits, one stop bit. Parity and handshake are never assigned, so they
         /// keep their enum defaults.
@@ -352,7 +352,7 @@ namespace Yorkie_Pro.Services
                 _keepReading = false;
         }
         #endregion
-        #region dispach packet
+        #region Dispatch packet
 
         /// <summary>
         /// Hands a frame to every waiter that matches it. The lock serialises dispatch.
@@ -427,7 +427,7 @@ namespace Yorkie_Pro.Services
             {
                 // The checksum is the XOR of the unescaped payload bytes. If it equals DC1, it is
                 // escaped the same way as the data.
-                byte checkSummer = 0x00;
+                byte checksum = 0x00;
                 //Calculate the packet size: HEADER + PACKET + CHECKSUM + EOT
                 int packetSizeHead = 6;
                 foreach (byte b in packet)
@@ -446,14 +446,14 @@ namespace Yorkie_Pro.Services
                 foreach (byte b in packet)
                 {
                     packetToSend[packSize++] = b;
-                    checkSummer ^= b;
+                    checksum ^= b;
                     if (b == Dc1)
                         packetToSend[packSize++] = Dc4;
                 }
 
-                packetToSend[packSize++] = checkSummer;
+                packetToSend[packSize++] = checksum;
 
-                if (checkSummer == Dc1)
+                if (checksum == Dc1)
                     packetToSend[packSize++] = Dc4;
 
                 packetToSend[packSize++] = Dc1;
@@ -468,7 +468,7 @@ namespace Yorkie_Pro.Services
                     // The buffer has room for a checksum escape; only the bytes up to DC3 are sent.
                     writer.Write(packetToSend, 0, packSize + 1);
 
-                    OnStatusChanged?.Invoke(this, $"packet sent ");
+                    OnStatusChanged?.Invoke(this, "packet sent ");
                 }
                 catch (Exception e)
                 {

@@ -25,8 +25,8 @@ namespace Yorkie_Pro.ViewModels
         private string _intervalMeasurement;
         private string _xAxisTitleFrequencyGraph;
         private string _xAxisTitleTimeGraph;
-        private List<string> _lablesFrequencyGraph = new List<string>();
-        private List<string> _lablesTimeGraph = new List<string>();
+        private List<string> _labelsFrequencyGraph = new List<string>();
+        private List<string> _labelsTimeGraph = new List<string>();
         private object[] _settings;
 
         public Func<double, string> Formatter
@@ -144,11 +144,11 @@ namespace Yorkie_Pro.ViewModels
         {
             get
             {
-                return _lablesTimeGraph;
+                return _labelsTimeGraph;
             }
             set
             {
-                _lablesTimeGraph = value;
+                _labelsTimeGraph = value;
                 OnPropertyChanged(nameof(LabelsTimeGraph));
             }
         }
@@ -157,11 +157,11 @@ namespace Yorkie_Pro.ViewModels
         {
             get
             {
-                return _lablesFrequencyGraph;
+                return _labelsFrequencyGraph;
             }
             set
             {
-                _lablesFrequencyGraph = value;
+                _labelsFrequencyGraph = value;
                 OnPropertyChanged(nameof(LabelsFrequencyGraph));
             }
         }

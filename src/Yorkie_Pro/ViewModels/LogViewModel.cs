@@ -108,9 +108,9 @@ namespace Yorkie_Pro.ViewModels
         {
             // Only a LogModel parameter opens a view; anything else is ignored. "Entry" is the
             // name that makes EntityViewModel run in log-entry mode.
-            if (obj is LogModel selectedEntity)
+            if (obj is LogModel log)
             {
-                _mainViewModel.CurrentChildView = new EntityViewModel(_mainViewModel, selectedEntity.Entities, "Entry");
+                _mainViewModel.CurrentChildView = new EntityViewModel(_mainViewModel, log.Entities, "Entry");
             }
         }
 

@@ -20,9 +20,9 @@ namespace Yorkie_Pro.ViewModels
         /// Replaced in the constructor, so the initializer here is only a default.
         /// </summary>
         private readonly List<MainScreenModel> _mainScreenData = new List<MainScreenModel>();
-        private List<string> _lablesCell = new List<string>();
-        private List<string> _lablesWifi_2_4 = new List<string>();
-        private List<string> _lablesWifi_5 = new List<string>();
+        private List<string> _labelsCell = new List<string>();
+        private List<string> _labelsWifi_2_4 = new List<string>();
+        private List<string> _labelsWifi_5 = new List<string>();
         /// <summary>
         /// Each OhlcPoint is drawn as a bar running from its low value up to its high value.
         /// </summary>
@@ -191,7 +191,7 @@ namespace Yorkie_Pro.ViewModels
 
                 // Runs once per record, but the value never changes, so the title ends up the
                 // same.
-                XAxisTitle = $"Frequency (MHz)"; // Sets the graph title
+                XAxisTitle = "Frequency (MHz)"; // Sets the graph title
                 index++;
             });
         }
@@ -263,28 +263,28 @@ namespace Yorkie_Pro.ViewModels
 
         public List<string> LabelsCell
         {
-            get { return _lablesCell; }
+            get { return _labelsCell; }
             set
             {
-                _lablesCell = value;
+                _labelsCell = value;
                 OnPropertyChanged(nameof(LabelsCell));
             }
         }
         public List<string> LabelsWifi_2_4
         {
-            get { return _lablesWifi_2_4; }
+            get { return _labelsWifi_2_4; }
             set
             {
-                _lablesWifi_2_4 = value;
+                _labelsWifi_2_4 = value;
                 OnPropertyChanged(nameof(LabelsWifi_2_4));
             }
         }
         public List<string> LabelsWifi_5
         {
-            get { return _lablesWifi_5; }
+            get { return _labelsWifi_5; }
             set
             {
-                _lablesWifi_5 = value;
+                _labelsWifi_5 = value;
                 OnPropertyChanged(nameof(LabelsWifi_5));
             }
         }
