@@ -242,8 +242,8 @@ namespace Yorkie_Pro.Services
                     // 1. Find if this data block is within the same device index
                     if (pageData[LoopIndex] != DevicesCount) { LoopIndex += DataSize; continue; }
 
-                    byte[] pageDevData = new byte[2];
-                    Buffer.BlockCopy(pageData, LoopIndex, pageDevData, 0, 2);
+                    byte[] pageDevData = new byte[DataSize];
+                    Buffer.BlockCopy(pageData, LoopIndex, pageDevData, 0, DataSize);
 
                     // 2. Parse and store the Device as a Model
                     if (!ParseMainScreenPageData(out MainScreenModel model, pageDevData, ref capturedCount, thresholds)) { LoopIndex += DataSize; continue; }
